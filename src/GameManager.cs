@@ -144,7 +144,7 @@ public class GameManager : Singleton<GameManager>
         {
             // Copies the live level's transforms back onto the prefab by child order, so both
             // hierarchies must match.
-            var oldLvl = chapter.Levels[CurrentLevel].GetComponentsInChildren<Transform>();
+            var oldLvl = chapter.Levels[nextLevel].GetComponentsInChildren<Transform>();
             var currLvl = level.GetComponentsInChildren<Transform>();
 
             for (int i = 0; i < currLvl.Length; i++)
