@@ -71,12 +71,15 @@ static class Program
                 return true;
             case "key" when words.Length == 2 && words[1].All(char.IsLetter) && Enum.TryParse(words[1], true, out KeyCode key):
                 Engine.Press(key);
+                Frame();
                 return true;
             case "continue" when single && continueButton.activeInHierarchy:
                 input.ContinueButtonHandler();
+                Frame();
                 return true;
             case "retry" when single && retryButton.activeInHierarchy:
                 input.ResetButtonHandler();
+                Frame();
                 return true;
             case "wait" when withNumber && number >= 0:
                 for (int i = 1; i < number * Application.targetFrameRate; i++)
