@@ -112,7 +112,7 @@ static class Program
     {
         Console.WriteLine($"[level {shownLevel}] {Object.FindObjectOfType<Level>().gameObject.name}");
         Line("humans", Object.FindObjectsOfType<Human>().Select(h =>
-            $"{h.gameObject.name} {(h.gameObject.GetComponent<Animator>().enabled ? "standing" : "down")} {MathF.Round(h.transform.eulerAngles.y) % 360}°"));
+            $"{h.gameObject.name} {State(h)} {MathF.Round(h.transform.eulerAngles.y) % 360}°"));
         foreach (var path in Object.FindObjectsOfType<Path>())
         {
             var line = path.gameObject.GetComponent<LineRenderer>();
@@ -130,6 +130,16 @@ static class Program
         if (menu.activeInHierarchy)
             Console.WriteLine($"  menu: {menuText.text} [{(continueButton.activeSelf ? "Continue" : "Retry")}]");
         Line("tip", Object.FindObjectsOfType<Tip>().Select(t => t.gameObject.GetComponent<Text>().text));
+    }
+
+    /// <summary>
+    /// Down while its ragdoll is physical, frozen once the ragdoll stops.
+    /// </summary>
+    static string State(Human human)
+    {
+        if (human.gameObject.GetComponent<Animator>().enabled)
+            return "standing";
+        return human.gameObject.GetComponent<Ragdoll>().Active ? "down" : "frozen";
     }
 
     static void Line(string label, IEnumerable<string> items)

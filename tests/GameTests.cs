@@ -87,8 +87,9 @@ public class GameTests
     [Fact]
     public void AShotHumanGoesDownAndStopsTurning()
     {
-        var screens = Screens("", "tap", "wait 1", "drag 5");
+        var screens = Screens("", "tap", "wait 1", "drag 5", "wait 3");
         Assert.Contains("player standing 25°, enemy A down 0°, enemy B standing 25°", screens[3]);
+        Assert.Contains("enemy A frozen 0°", screens[4]);
     }
 
     [Fact]
@@ -114,13 +115,14 @@ public class GameTests
     [Fact]
     public void FallingObjectsKillWhatTheyFallOn()
     {
-        var screens = Screens("3", "tap", "wait 1", "drag -5", "wait 1");
+        var screens = Screens("3", "tap", "wait 1", "drag -5", "wait 1", "wait 3");
         Assert.Contains("enemy E down 0°, enemy F down 0°, enemy G standing 0°", screens[2]);
         Assert.Contains("crate falling", screens[2]);
         Assert.Contains("enemy G down", screens[4]);
         Assert.Contains("lamp falling spent", screens[4]);
         // The shot lamp left the aim layer.
         Assert.Contains("on nothing", screens[4]);
+        Assert.Contains("props: lamp spent, crate", screens[5]);
     }
 
     [Fact]
