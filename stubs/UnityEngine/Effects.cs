@@ -5,10 +5,13 @@ namespace UnityEngine
 {
     public class Animation : Behaviour
     {
-        public bool isPlaying { get; private set; }
+        public void Play()
+        {
+        }
 
-        public void Play() => isPlaying = true;
-        public void Stop() => isPlaying = false;
+        public void Stop()
+        {
+        }
     }
 
     public class Animator : Behaviour
