@@ -14,6 +14,7 @@ public class GameManager : Singleton<GameManager>
     [SerializeField] private Chapter chapter;
 
     private Level level;
+    private Level levelPrefab;
     private int nextLevel;
     private bool wasPlayerKilled;
 
@@ -71,7 +72,8 @@ public class GameManager : Singleton<GameManager>
 
     private void InstantiateLevel()
     {
-        level = Instantiate(chapter.Levels[nextLevel]);
+        levelPrefab = chapter.Levels[nextLevel];
+        level = Instantiate(levelPrefab);
         EventOnStartLevel?.Invoke(CurrentLevel);
     }
 
@@ -144,7 +146,7 @@ public class GameManager : Singleton<GameManager>
         {
             // Copies the live level's transforms back onto the prefab by child order, so both
             // hierarchies must match.
-            var oldLvl = chapter.Levels[nextLevel].GetComponentsInChildren<Transform>();
+            var oldLvl = levelPrefab.GetComponentsInChildren<Transform>();
             var currLvl = level.GetComponentsInChildren<Transform>();
 
             for (int i = 0; i < currLvl.Length; i++)

@@ -181,6 +181,8 @@ public class GameTests
 
         Assert.Contains("player standing 90°, enemy A standing 90°", Screens("", "drag 18", "key S", "key R")[3]);
         Assert.DoesNotContain("Exception", Run(NewDirectory(), "3", "key S"));
+        // After a win, S still writes into the prefab of the level on screen, not the next one.
+        Assert.Contains("player standing 0°", Screens("", WinLevelOne.Concat(new[] { "key S", "wait 2", "continue" }).ToArray()).Last());
     }
 
     [Fact]
