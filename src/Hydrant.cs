@@ -22,8 +22,9 @@ public class Hydrant : Shotable
                 c.gameObject.SetActive(true);
                 c.Play();
 
-                // Subscribed per shot and removed when the spray ends, so a second shot while
-                // spraying adds a second handler.
+                // Removed first, so a second shot while spraying keeps a single handler until the
+                // spray ends.
+                c.EventOnCollisionEnter -= OnCollision;
                 c.EventOnCollisionEnter += OnCollision;
             }
 
