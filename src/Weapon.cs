@@ -19,9 +19,8 @@ public class Weapon : MonoBehaviour
         if (path.Target)
             shotable = Helper.TryGet<Shotable>(path.Target.gameObject);
 
-        Bullet bullet = Singleton<BulletsManager>.Instance.Pool.Get();
-        RaycastHit hitInfo = path.HitInfo;
-        bullet.Shot(path.Points, bulletSpeed, shotable, force, in hitInfo);
+        Bullet bullet = BulletsManager.Instance.Pool.Get();
+        bullet.Shot(path.Points, bulletSpeed, shotable, force, path.HitInfo);
     }
 
     public void Drop()
