@@ -15,9 +15,7 @@ public static class Helper
     /// </summary>
     public static T TryGet<T>(GameObject gO) where T : Component
     {
-        T result = default(T);
-
-        result = gO.GetComponentInParent<T>();
+        T result = gO.GetComponentInParent<T>();
 
         if (!result)
             result = gO.GetComponent<T>();

@@ -64,7 +64,7 @@ public class Hydrant : Shotable
 
     private void OnCollision(Collider collider)
     {
-        var col = Helper.TryGet<Collideable>(collider.gameObject.gameObject);
+        var col = Helper.TryGet<Collideable>(collider.gameObject);
 
         if (col)
         {
