@@ -13,7 +13,7 @@ public class Bullet : MonoBehaviour
     /// <summary>
     /// Starting above 1 keeps Update idle until Shot sets up the first segment.
     /// </summary>
-    private float p = 2;
+    private float progress = 2;
     private List<Vector3> path = new List<Vector3>();
     private float time;
     private int next;
@@ -51,14 +51,14 @@ public class Bullet : MonoBehaviour
 
     private void Update()
     {
-        if (p < 1)
+        if (progress < 1)
         {
             // Progress is fraction of segment time, so a 10 unit segment at speed 5 takes 2
             // seconds.
-            p += (Time.deltaTime / time);
-            transform.position = Vector3.Lerp(path[next - 1], path[next], p);
+            progress += (Time.deltaTime / time);
+            transform.position = Vector3.Lerp(path[next - 1], path[next], progress);
 
-            if (p >= 1)
+            if (progress >= 1)
             {
                 ++next;
 
@@ -83,6 +83,6 @@ public class Bullet : MonoBehaviour
         // Faces along the segment so transform.forward is the hit direction passed to ReceiveShot.
         transform.forward = path[next] - path[next - 1];
         time = Helper.CalculateTime(path[next - 1], path[next], speed);
-        p = 0;
+        progress = 0;
     }
 }
